@@ -41,8 +41,9 @@ class Program
         Run("AS_GetProviderNames", () => app.AS_GetProviderNames());
         Run("AS_RowRequest", () => app.AS_RowRequest("dspEmpleados", "row1", 1, ref owner));
         Run("AS_DataRequest", () => app.AS_DataRequest("dspEmpleados", DBNull.Value));
-        Run("AS_ApplyUpdates", () => app.AS_ApplyUpdates("dspEmpleados", new byte[] { 1, 2 }, 0, out count, ref owner) + " " + count);
+        Run("AS_ApplyUpdates", () => Show(app.AS_ApplyUpdates("dspEmpleados", new byte[] { 1, 2 }, 0, out count, ref owner)) + " " + count);
         Run("AS_Execute", () => { object p = "x"; app.AS_Execute("dspEmpleados", "DELETE FROM T", ref p, ref owner); return p; });
+        Run("Service fault", () => { app.AsignaEmpresa(new object[] { "" }); return "done"; });
         app.Dispose();
         Console.WriteLine("Disposed");
     }
