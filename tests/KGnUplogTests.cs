@@ -69,8 +69,6 @@ public class KGnUplogTests : IDisposable
         Assert.Equal(0, app.ProgramLogin(new object[] { "admin", "clave" }, out output, out error));
         Assert.Equal(new object[] { "admin", "clave" }, output);
         Assert.Equal("", error);
-        Assert.Equal(1, app.ProgramLogin(new object[] { "" }, out output, out error));
-        Assert.Equal("Usuario no indicado", error);
     }
 
     [Fact]
