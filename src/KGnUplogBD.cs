@@ -37,8 +37,8 @@ namespace KGnUplogBD
     public class KGnUplog : IKGnUplog, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// This channel is replaced whenever Set_Appserver runs, including during reconnects from
-        /// InicializaServer. Dispose closes only the current one.
+        /// This channel is replaced, and the old one aborted, whenever Set_Appserver runs, including
+        /// during reconnects from InicializaServer. Dispose closes only the current one.
         /// </summary>
         private ServiceReference.IKGnUplogWCF com;
         /// <summary>
@@ -69,9 +69,9 @@ namespace KGnUplogBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call builds a new channel and drops the reference to the old one without
-            // closing it. com is null until this method runs, so every service method needs it
-            // first.
+            // Each call aborts the old channel and builds a new one. com is null until this method
+            // runs, so every service method needs it first.
+            if (com != null) { ((IClientChannel)com).Abort(); }
             var wrapper = new ServiceWrapper<ServiceReference.IKGnUplogWCF>(valueA, valueB);
             com = wrapper.Channel;
         }
@@ -92,20 +92,18 @@ namespace KGnUplogBD
             }
             catch (CommunicationException)
             {
-                // Only lost connections and timeouts get one reconnect and retry. A second failure
-                // inside this catch is not caught here and reaches the COM caller as a raw WCF
-                // exception.
+                // Only lost connections get one reconnect and retry. A second failure inside this
+                // catch is not caught here and reaches the COM caller as a raw WCF exception.
                 InicializaServer();
                 // ErrorCount is assigned by this retry call, which satisfies the out parameter on
                 // this path.
                 AS_ApplyUpdates_Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return AS_ApplyUpdates_Resp == null ? DBNull.Value : AS_ApplyUpdates_Resp;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                AS_ApplyUpdates_Resp = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return AS_ApplyUpdates_Resp == null ? DBNull.Value : AS_ApplyUpdates_Resp;
+                // The server may already have applied the delta, so a timeout is not retried.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -193,7 +191,7 @@ namespace KGnUplogBD
             }
             catch (TimeoutException ex)
             {
-                // Unlike the calls above, a timeout here is not retried. It is reported with the
+                // Unlike AS_GetRecords, a timeout here is not retried. It is reported with the
                 // inactivity message, which asks the user to log in again.
                 throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
@@ -533,13 +531,10 @@ namespace KGnUplogBD
                 pDataOUT = pDataIN2;
                 return ejecutaSQL;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                Object[] pDataIN2 = (Object[])pDataIN;
-                int ejecutaSQL = com.EjecutarSQL(pDataIN2, out pDataIN2, out pStError);
-                pDataOUT = pDataIN2;
-                return ejecutaSQL;
+                // The server may already have run the statement, so a timeout is not retried.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

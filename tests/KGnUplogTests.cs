@@ -47,6 +47,14 @@ public class KGnUplogTests : IDisposable
         server = StandIn.AppServer.Start(port);
     }
 
+    // Logs in again on a new channel, as the user does after the inactivity message.
+    private void LogInAndRestartServer()
+    {
+        app.Set_Appserver("localhost", port.ToString());
+        app.ProgramLogin(new object[] { "admin" }, out output, out error);
+        RestartServer();
+    }
+
     private object GetRecords(string commandText, object parameters)
     {
         var packet = (byte[])app.AS_GetRecords("dspEmpleados", -1, out count, 0, commandText, ref parameters, ref owner);
@@ -177,18 +185,20 @@ public class KGnUplogTests : IDisposable
         app.ProgramLogin(new object[] { "admin" }, out output, out error);
         RestartServer();
         Assert.Equal("dspEmpleados|SELECT 1|{5} 1", GetRecords("SELECT 1", 5));
-        RestartServer();
-        Assert.Equal(1, app.EjecutarSQL(new object[] { "SELECT 2" }, out output, out error));
-        Assert.Equal(new object[] { "SELECT 2" }, output);
-        Assert.Matches("ProgramLogin {admin}\\s+ProgramLogin {admin}\\s+AS_GetRecords .*\\s+ProgramLogin {admin}\\s+EjecutarSQL {SELECT 2}", received.ToString());
+        Assert.Matches("ProgramLogin {admin}\\s+ProgramLogin {admin}\\s+AS_GetRecords ", received.ToString());
     }
 
     [Fact]
-    public void GetParamsAfterAServerRestartRaisesTheInactivityMessage()
+    public void TimeoutsThatAreNotRetriedRaiseTheInactivityMessage()
     {
-        app.ProgramLogin(new object[] { "admin" }, out output, out error);
-        RestartServer();
+        LogInAndRestartServer();
         var e = Assert.Throws<COMException>(() => app.AS_GetParams("dspEmpleados", ref owner));
+        Assert.Equal("System.TimeoutException" + Inactivity, e.Message);
+        LogInAndRestartServer();
+        e = Assert.Throws<COMException>(() => app.EjecutarSQL(new object[] { "INSERT" }, out output, out error));
+        Assert.Equal("System.TimeoutException  " + Inactivity, e.Message);
+        LogInAndRestartServer();
+        e = Assert.Throws<COMException>(() => app.AS_ApplyUpdates("dspEmpleados", new byte[] { 1 }, 0, out count, ref owner));
         Assert.Equal("System.TimeoutException" + Inactivity, e.Message);
     }
 
