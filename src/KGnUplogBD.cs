@@ -358,9 +358,9 @@ namespace KGnUplogBD
             }
             try
             {
-                int decinsq = com.Generic( v, out v);
+                int respuesta = com.Generic(v, out v);
                 pDataOUT = v;
-                return decinsq;
+                return respuesta;
             }
             catch (FaultException fc)
             {
