@@ -458,9 +458,7 @@ namespace KGnUplogBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
-                int gener = com.GenerarRMT(pDataIN2);
-                return gener;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException fc)
             {
@@ -483,8 +481,7 @@ namespace KGnUplogBD
         {
             try
             {
-                Object[] pDataIN2 = (Object[])pDataIN;
-                com.AsignaEmpresa(pDataIN2);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException fc)
             {
