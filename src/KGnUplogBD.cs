@@ -560,7 +560,7 @@ namespace KGnUplogBD
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)((System.ServiceModel.IClientChannel)(com))).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
