@@ -1,5 +1,5 @@
 // Does the desktop application's part: creates KGnUplog by its ProgId, points it at the
-// application server (host and port from the arguments), logs in and calls each job once.
+// application server (host and port from the arguments), logs in and calls each method once.
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -15,10 +15,10 @@ class Program
         return bytes != null ? Encoding.UTF8.GetString(bytes) : value is DBNull ? "DBNull" : Convert.ToString(value);
     }
 
-    static void Run(string job, Func<object> call)
+    static void Run(string name, Func<object> call)
     {
-        try { Console.WriteLine(job + ": " + Show(call())); }
-        catch (COMException e) { Console.WriteLine(job + ": COMException " + e.Message); }
+        try { Console.WriteLine(name + ": " + Show(call())); }
+        catch (COMException e) { Console.WriteLine(name + ": COMException " + e.Message); }
     }
 
     static void Main(string[] args)
